@@ -352,7 +352,7 @@ namespace Syromex.CBSCustomizedClient
 
             while (EnumerateCustomizeNameW(ptr, lang, MAX_SETTING_LEN))
             {
-                list.Add(string.Copy(lang));
+                list.Add(lang.Substring(0, lang.IndexOf('\0')));
             }
             ReleaseCustomizeNameEnumerator(ptr);
 

@@ -23,6 +23,13 @@ namespace Syromex.CBSCustomizedClient.Tests
         }
 
         [Fact]
+        public void SupportLanguageListsTheFilesLanguages()
+        {
+            Assert.True(CustomizeClient.Init(Sample, LanguageCode.ENG));
+            Assert.Equal("ENG,FRA", string.Join(",", CustomizeClient.SupportLanguage));
+        }
+
+        [Fact]
         public void IniFileReadsBackWhatItWrote()
         {
             string path = Path.GetTempFileName();
