@@ -94,6 +94,8 @@ long WritePrivateProfileString(const char *section, const char *key, const char 
 int GetPrivateProfileString(const char *section, const char *key, const char *default_value,
                             char *buffer, int size, const char *path)
 {
+    if (size <= 0)
+        return 0;
     char *text = read_all(path);
     const char *line_end, *insert;
     const char *line = text ? find_key(text, section, key, &line_end, &insert) : NULL;
@@ -105,10 +107,6 @@ int GetPrivateProfileString(const char *section, const char *key, const char *de
         length = line_end - value;
         while (length > 0 && (value[length - 1] == ' ' || value[length - 1] == '\t'))
             length--;
-    }
-    if (size <= 0) {
-        free(text);
-        return 0;
     }
     if (length > (size_t)size - 1)
         length = size - 1;
