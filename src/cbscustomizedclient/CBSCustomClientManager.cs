@@ -31,7 +31,7 @@ namespace Syromex.CBSCustomizedClient
                 IniFile ini = new IniFile(Path.Combine(produictPath, "LiveUpdate.ini"));
                 ini.IniWriteValue("System", "ProductID", CustomizeClient.PID);
 
-                string value = CustomizeClient.EnableUpdate ? "0" : "1";
+                string value = CustomizeClient.EnableUpdate ? "1" : "0";
                 ini.IniWriteValue("System", "EnableUpdate", value);
 
                 OpenURL();

@@ -60,7 +60,7 @@ namespace Syromex.CBSCustomizedClient.Tests
             string opened = Run(recorder, Client, "/FilePath", Sample, "/Language", "FRA", "/AgentType", "13");
 
             Assert.Equal("https://www.product.example/fr/buy.html 0\nhttp://cbs.example/go.php?pid=3050&m=C7 0\n", opened);
-            Assert.Equal("[System]\nProductID=3050\nEnableUpdate=0\n", File.ReadAllText(LiveUpdate));
+            Assert.Equal("[System]\nProductID=3050\nEnableUpdate=1\n", File.ReadAllText(LiveUpdate));
         }
 
         [Fact]
