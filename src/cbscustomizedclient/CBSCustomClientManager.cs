@@ -8,7 +8,7 @@ namespace Syromex.CBSCustomizedClient
     class CBSCustomClientManager
     {
         [DllImport("wininet.dll")]
-        public extern static bool InternetGetConnectedState(ref int conState, int reader);
+        public extern static bool InternetGetConnectedState(ref int conState, int reserved);
 
         public static void Start()
         {
@@ -25,10 +25,10 @@ namespace Syromex.CBSCustomizedClient
                 return;
             }
 
-            string produictPath = Path.GetDirectoryName(Process.GetCurrentProcess().MainModule.FileName);
+            string productPath = Path.GetDirectoryName(Process.GetCurrentProcess().MainModule.FileName);
             if (CustomizeClient.Init(ReportParams.FilePath, ReportParams.LanguageCode))
             {
-                IniFile ini = new IniFile(Path.Combine(produictPath, "LiveUpdate.ini"));
+                IniFile ini = new IniFile(Path.Combine(productPath, "LiveUpdate.ini"));
                 ini.IniWriteValue("System", "ProductID", CustomizeClient.PID);
 
                 string value = CustomizeClient.EnableUpdate ? "1" : "0";
