@@ -64,7 +64,7 @@ namespace Syromex.CBSCustomizedClient
                         FilePath = args[i + 1];
                         break;
                     case "/Language":
-                        CovertLanguageCode(args[i + 1]);
+                        ConvertLanguageCode(args[i + 1]);
                         break;
                     case "/AgentType":
                         AgentType = (_AgentType)Convert.ToInt32(args[i + 1]);
@@ -77,7 +77,7 @@ namespace Syromex.CBSCustomizedClient
             }
         }
 
-        private static void CovertLanguageCode(string strLang)
+        private static void ConvertLanguageCode(string strLang)
         {
             switch(strLang)
             {
