@@ -118,7 +118,7 @@ namespace Syromex.CBSCustomizedClient
         {
             string lang = m_currentLang.ToString();
 
-            return (ReadBoolInfo(itemName, lang) != false);
+            return ReadBoolInfo(itemName, lang);
         }
         public static List<string> SupportLanguage
         {
